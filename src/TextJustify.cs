@@ -1,0 +1,9 @@
+/// <summary>
+/// left is zero, so an unset TextJustify field reads as left.
+/// </summary>
+public enum TextJustify
+{
+    left,
+    right,
+    center
+}
