@@ -37,10 +37,9 @@ public class GameAudio
 	// Precache sounds
 	public void LoadSounds()
 	{
-		// The list index equals the SoundFX value, so clips must be added in enum order from 0 and
-		// the enum needs at least 78 members; a missing resource still adds null to keep later
-		// indices aligned.
-		for(int i=0;i<78;i++)
+		// The list index equals the SoundFX value, so clips must be added in enum order from 0 up
+		// to SoundFX.length; a missing resource still adds null to keep later indices aligned.
+		for(int i=0;i<(int)SoundFX.length;i++)
 		{
 			sfx = (SoundFX)i;
 			

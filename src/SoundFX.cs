@@ -30,7 +30,14 @@ public enum SoundFX
     towerSwordHit2,
     towerSpearHit,
     towerAxeHit,
+    Hit3,
+    Hit4,
+    Hit5,
+    Hit6,
     spearThrow,
+    spearThrow1,
+    spearThrow2,
+    spearThrow3,
     bossTowerCrash,
     bossSheepHit,
     pandaHit,
@@ -49,8 +56,9 @@ public enum SoundFX
     dnDustyAttack,
     dnDustyHurt,
     dnVultureThrow,
-    dnVultureHurt,
+    dnVultureHurt1,
     dnVultureHurt2,
+    dnVultureHurt3,
     iceSnowmanAttack,
     iceSnowmanHurt,
     icePenguinAttack,
@@ -82,7 +90,7 @@ public enum SoundFX
     lucky,
     running,
     /// <summary>
-    /// length stays last, so its value equals the sound count above it, here 78; add new sounds
+    /// length stays last, so its value equals the sound count above it, here 86; add new sounds
     /// above it.
     /// </summary>
     length

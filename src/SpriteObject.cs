@@ -204,7 +204,7 @@ public class SpriteObject {
 	/// fx and fy are the centre in y-up space; screenX and screenY are derived back from it and
 	/// truncated to whole pixels.
 	/// </summary>
-	public void MoveXY (float fx, float fy, bool bTransform) {
+	public void MoveXY (float fx, float fy, bool bTransform = true) {
 		
 		trnMain.position = new Vector3 (fx,fy,trnMain.position.z);
 		screenX = (int)(fx - sprMain.width/2);
@@ -214,15 +214,15 @@ public class SpriteObject {
 		if (bTransform) { sprMain.Transform (); }
 	}   //  public void MoveXY
 
-	public void MoveXYInt (float fx, float fy, bool bTransform) {
+	public void MoveXYInt (float fx, float fy, bool bTransform = true) {
 		MoveXY ((int)fx,(int)fy, bTransform);
 	}   //  public void MoveXYInt
 
-	public void MoveXInt (float fx, bool bTransform) {
+	public void MoveXInt (float fx, bool bTransform = true) {
 		MoveXYInt (fx,trnMain.position.y, bTransform);
 	}   //  public void MoveXInt
 
-	public void MoveYInt (float fy, bool bTransform) {
+	public void MoveYInt (float fy, bool bTransform = true) {
 		MoveXYInt (trnMain.position.x,fy, bTransform);
 	}   //  public void MoveYInt
 
@@ -254,7 +254,7 @@ public class SpriteObject {
 	/// Zeroing the z component of the raw quaternion is not a clean angle reset once other axes are
 	/// rotated. Rotate then adds fr degrees about z.
 	/// </summary>
-	public void Rotate (float fr, bool bTransform) {
+	public void Rotate (float fr, bool bTransform = true) {
 
 		// With no x or y rotation this turns z to 0 (w may be 1, or it may not be normalised). The
 		// Rotate call below then yields an absolute fr.
