@@ -865,7 +865,7 @@ public class DialogBox
 		}
 		
 		//sound
-		main.gameAudio.asMusic.volume = 0.7f;
+		main.gameAudio.asMusic.volume = main.bMusic ? 0.7f : 0f;
 		
 		//disable gameplay
 		main.gameLevel.bUpgrading = true;
@@ -2906,7 +2906,7 @@ public class DialogBox
 		main.StartCoroutine(fireworkCR());
 		main.StartCoroutine(fireworkCR());
 		
-		main.gameAudio.asMusic.volume	= 0.7f;
+		main.gameAudio.asMusic.volume	= main.bMusic ? 0.7f : 0f;
 		
 		//dialogue
 		DialogVillage("Yay!! You have defeated our enemies and kept our valley safe!");

@@ -765,7 +765,7 @@ public class GameLevel
 						BaddiesLoad();
 						
 					}
-					main.gameAudio.asMusic.volume = 0.7f;
+					main.gameAudio.asMusic.volume = main.bMusic ? 0.7f : 0f;
 					// Timers start on a fresh load or a new game. The first continued load waits
 					// for something else to call InvokeStart.
 					if(bLoaded || !main.bContinue) InvokeStart();

@@ -31,6 +31,7 @@ public class StoryScreen {
 	
 	public void ShowNewGame () {
 
+		skipped = false;
 		main.ShowSpriteManagers ();
 		main.ShowBorder ();
 		main.mouseState = MouseState.storyScreen;

@@ -33,3 +33,54 @@ public static class Game
 
 	public static void Wait(float seconds) { Program.Run(seconds); }
 }
+
+public static class GameExtensions
+{
+	/// <summary>A field of the game's own objects, private ones included.</summary>
+	public static T Get<T>(this object owner, string field)
+	{
+		var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		return (T)f.GetValue(owner);
+	}
+
+	/// <summary>Taps the middle of a button, as a player would.</summary>
+	public static void Press(this UIButton button)
+	{
+		Rect r = button.soNormal.mouseRect;
+		Game.Click(r.x + r.width / 2, r.y + r.height / 2);
+	}
+}
+
+public static class Flow
+{
+	/// <summary>Title menu → New Game → slot 1 ("New Game") → the given difficulty button.</summary>
+	public static void NewGame(Main main, string difficultyButton)
+	{
+		main.Get<MenuScreen>("menuScreen").btnNewGame.Press();
+		main.Get<UIButton>("btnSlot1D").Press();
+		main.Get<UIButton>(difficultyButton).Press();
+	}
+
+	/// <summary>Taps through the story pages until the level is loaded; returns the pages' materials.</summary>
+	public static System.Collections.Generic.List<string> TapUntilLevel(Main main)
+	{
+		var pages = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 60 && !(main.mouseState == MouseState.gameLevel && main.gameLevel.bLoaded); i++)
+		{
+			Game.Wait(1.5f);
+			if (main.smBackground.material != null) pages.Add(main.smBackground.material.name);
+			if (main.mouseState == MouseState.storyScreen) Game.Click(240, 160);
+		}
+		return pages;
+	}
+
+	/// <summary>Behind the licence check: puts back what Main.DisableApp took away.</summary>
+	public static void PastLicenceCheck(Main main)
+	{
+		Game.Wait(1f);
+		Xunit.Assert.True(main.bFailedLicenseCheck);
+		main.bFailedLicenseCheck = false;
+		Time.timeScale = 1;
+		main.ShowSpriteManagers();
+	}
+}
