@@ -84,3 +84,19 @@ public static class Flow
 		main.ShowSpriteManagers();
 	}
 }
+
+public static class MapFlow
+{
+	/// <summary>Title menu → Continue → "Play" on the given slot; ends when the map is up.</summary>
+	public static void Continue(Main main, int slot)
+	{
+		main.Get<MenuScreen>("menuScreen").btnContinue.Press();
+		main.Get<UIButton>("btnSlot" + slot + "D").Press();
+		Game.Wait(3f);
+	}
+
+	public static UIButton Level(Main main, int index)
+	{
+		return (UIButton)main.mapScreen.Get<System.Collections.ArrayList>("buttons")[index];
+	}
+}
