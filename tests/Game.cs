@@ -61,6 +61,15 @@ public static class Flow
 		main.Get<UIButton>(difficultyButton).Press();
 	}
 
+	/// <summary>A new game in slot 1 whose story is skipped; ends when level 1 is loaded.</summary>
+	public static void NewGameSkipped(Main main, string difficultyButton)
+	{
+		NewGame(main, difficultyButton);
+		Game.Wait(2f);
+		main.storyScreen.Get<UIButton>("btnSkip").Press();
+		TapUntilLevel(main);
+	}
+
 	/// <summary>Taps through the story pages until the level is loaded; returns the pages' materials.</summary>
 	public static System.Collections.Generic.List<string> TapUntilLevel(Main main)
 	{

@@ -84,10 +84,7 @@ public class LicenceTests
 	public void FirstEnemyRunsLicenceCheckThatFreezesPlayAndQuitsOnClick()
 	{
 		Main main = Game.Start();
-		Flow.NewGame(main, "btnEasy");
-		Game.Wait(2f);
-		main.storyScreen.Get<UIButton>("btnSkip").Press();
-		Flow.TapUntilLevel(main);
+		Flow.NewGameSkipped(main, "btnEasy");
 		Game.Wait(1f);
 		Assert.NotEmpty(main.gameLevel.baddieQueue);
 		Assert.Single(main.baddieList);

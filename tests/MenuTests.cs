@@ -23,7 +23,7 @@ public class MenuTests
 	{
 		Main main = Game.Start();
 		Flow.NewGame(main, "btnEasy");
-		Game.Wait(1.5f);
+		Game.Wait(2f);
 		main.storyScreen.Get<UIButton>("btnSkip").Press();
 		var pages = Flow.TapUntilLevel(main);
 		Assert.DoesNotContain("matStory2", pages);
