@@ -2169,8 +2169,8 @@ public class Baddie
 	Vector3 overlaypos;
 	private void OverlayCreate(ArrowType arrowType)
 	{
-		// none and volley arrows get no overlay.
-		if (arrowType == ArrowType.none || arrowType == ArrowType.volley)
+		// none, normal and volley arrows get no overlay.
+		if (arrowType == ArrowType.none || arrowType == ArrowType.normal || arrowType == ArrowType.volley)
 			return;
 
 		// find a place to set the arrow maybe later, bounding box, etc. seems to work well for now

@@ -496,36 +496,36 @@ public class DialogBox
 		txtTmp1.VCenter	= true;
 
 		//save if better score
-		int prevScore = PlayerPrefs.GetInt(main.slot+main.gameLevel.level+"score");
+		int prevScore = PlayerPrefs.GetInt(""+main.slot+main.gameLevel.level+"score");
 		if (score > prevScore)
 		{			
 			// The full stat set is written only when the new score beats the stored one, so every
 			// field for a level comes from the same best run.
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"highesthit",main.gameLevel.highesthits);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalhits",main.gameLevel.totalhits);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalmisses",main.gameLevel.misses);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"hits",main.gameLevel.totalhits);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"accuracy",(int)(accuracy*100));
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"healthLeft",(int)(healthLeft*100));
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"gold",main.gameLevel.gold - main.gameLevel.startgold);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"pandamanias",main.gameLevel.pandamaniaused);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalbullseyes",main.gameLevel.totalbullseye);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalairtimes",main.gameLevel.totalairtimes);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalrunning",main.gameLevel.totalrunning);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalshotdown",main.gameLevel.totalshotdown);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"totalblocked",main.gameLevel.totalshieldhits);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"highesthit",main.gameLevel.highesthits);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalhits",main.gameLevel.totalhits);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalmisses",main.gameLevel.misses);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"hits",main.gameLevel.totalhits);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"accuracy",(int)(accuracy*100));
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"healthLeft",(int)(healthLeft*100));
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"gold",main.gameLevel.gold - main.gameLevel.startgold);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"pandamanias",main.gameLevel.pandamaniaused);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalbullseyes",main.gameLevel.totalbullseye);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalairtimes",main.gameLevel.totalairtimes);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalrunning",main.gameLevel.totalrunning);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalshotdown",main.gameLevel.totalshotdown);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"totalblocked",main.gameLevel.totalshieldhits);
 			// Stored as the percentage of tower health lost, e.g. 60 of 80 hit points left stores
 			// 100 - 75 = 25.
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"towerdamage",100 - (int)((float)main.gameLevel.towerHitPoints / (float)main.gameLevel.towerHitPointsMax*100));
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"score",score);
-			PlayerPrefs.SetInt(main.slot+main.gameLevel.level+"rating",rating);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"towerdamage",100 - (int)((float)main.gameLevel.towerHitPoints / (float)main.gameLevel.towerHitPointsMax*100));
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"score",score);
+			PlayerPrefs.SetInt(""+main.slot+main.gameLevel.level+"rating",rating);
 		}
 		
 		//get total score
 		totalscore = 0;
 		for (int i=1; i <= 50; i++)
 		{
-			int ts = PlayerPrefs.GetInt(main.slot+i+"score", -1);
+			int ts = PlayerPrefs.GetInt(""+main.slot+i+"score", -1);
 			if (ts != -1)
 			{
 				totalscore += ts;

@@ -86,11 +86,13 @@ public static class Flow
 	/// <summary>Behind the licence check: puts back what Main.DisableApp took away.</summary>
 	public static void PastLicenceCheck(Main main)
 	{
-		Game.Wait(1f);
+		for (int i = 0; i < 600 && !main.bFailedLicenseCheck; i++) Program.Run(0);
 		Xunit.Assert.True(main.bFailedLicenseCheck);
 		main.bFailedLicenseCheck = false;
 		Time.timeScale = 1;
 		main.ShowSpriteManagers();
+		for (int i = 0; i < 600 && main.Get<LoadingScreen>("loadingScreen").loadItem != LoadItem.none; i++) Program.Run(0);
+		Game.Wait(0.5f);
 	}
 }
 
@@ -107,5 +109,46 @@ public static class MapFlow
 	public static UIButton Level(Main main, int index)
 	{
 		return (UIButton)main.mapScreen.Get<System.Collections.ArrayList>("buttons")[index];
+	}
+}
+
+public static class Battle
+{
+	/// <summary>Continue slot 1 (highest level as given, lands crossed, hints seen), pick the level on the map,
+	/// Go, and play on behind the licence check; an enemy introduction is closed with Done.</summary>
+	public static Main StartLevel(int level, int highestLevel, params (string key, int value)[] prefs)
+	{
+		var all = new System.Collections.Generic.List<(string, int)>(prefs) { ("1highestLevel", highestLevel), ("1hintcharged", 1), ("1hintchamps", 1), ("1hintpandamania", 1) };
+		for (int l = 10; l <= 40; l += 10) all.Add(("1bLevelOver" + l, 1));
+		Main main = Game.Start(all.ToArray());
+		MapFlow.Continue(main, 1);
+		MapFlow.Level(main, (level - 1) % 10).Press();
+		Game.Wait(2f);
+		main.mapScreen.Get<UIButton>("btnScoreGo").Press();
+		Flow.PastLicenceCheck(main);
+		if (main.gameLevel.paused) Dialog(main).btnDoneUpgrade.Press();
+		return main;
+	}
+
+	public static DialogBox Dialog(Main main) { return main.gameLevel.Get<DialogBox>("dlg"); }
+
+	/// <summary>Waits until an enemy has walked in to x, and returns it.</summary>
+	public static Baddie EnemyAt(Main main, float x)
+	{
+		for (int i = 0; i < 600 && (main.baddieList.Count == 0 || ((Baddie)main.baddieList[0]).soBaddie.trnMain.position.x > x); i++) Program.Run(0);
+		return (Baddie)main.baddieList[0];
+	}
+
+	/// <summary>Press at a point, drag toward angle (degrees) for power/2 pixels, release: one shot.</summary>
+	public static void Shoot(float angle, float power)
+	{
+		Vector3 from = new Vector3(240, 120);
+		float r = angle * Mathf.Deg2Rad, d = power / 2;
+		Input.SetButton(from, true);
+		Program.Run(0);
+		Input.mousePosition = new Vector3(from.x + Mathf.Cos(r) * d, from.y + Mathf.Sin(r) * d);
+		Program.Run(0);
+		Input.SetButton(Input.mousePosition, false);
+		Program.Run(0);
 	}
 }
