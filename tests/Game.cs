@@ -130,6 +130,54 @@ public static class Battle
 		return main;
 	}
 
+	/// <summary>Waits for an enemy other than the given one, and returns it.</summary>
+	public static Baddie OtherEnemy(Main main, Baddie one)
+	{
+		for (int i = 0; i < 1200; i++)
+		{
+			foreach (Baddie b in main.baddieList) if (b != one && !b.dead) return b;
+			Program.Run(0);
+		}
+		return null;
+	}
+
+	/// <summary>The most arrows added over the given seconds.</summary>
+	public static int ArrowsFired(Main main, float seconds)
+	{
+		int before = main.arrowList.Count, most = 0;
+		for (int i = 0; i < seconds * 60; i++) { Program.Run(0); most = System.Math.Max(most, main.arrowList.Count - before); }
+		return most;
+	}
+
+	/// <summary>Places the enemy where a shot at 20 degrees and power 150 meets it, then shoots; runs
+	/// until the arrow is in it, or 2 seconds. The most arrows added at once is returned.</summary>
+	public static int Hit(Main main, Baddie enemy, System.Action aim = null)
+	{
+		enemy.soBaddie.MoveXInt(372 + (enemy.isFrozen > 0 ? 0 : enemy.walkSpeed * 0.4f));
+		int arrows = enemy.arrowsInMe.Count, before = main.arrowList.Count, most = 0;
+		if (aim == null) Shoot(20, 150); else aim();
+		for (int i = 0; i < 120 && enemy.arrowsInMe.Count == arrows && !enemy.dead; i++)
+		{
+			Program.Run(0);
+			most = System.Math.Max(most, main.arrowList.Count - before);
+		}
+		return most;
+	}
+
+	/// <summary>A shot whose aim is held until it is charged, released while the charged aim's wobble
+	/// is back on 20 degrees.</summary>
+	public static void ShootCharged(Main main)
+	{
+		Input.SetButton(new Vector3(240, 120), true);
+		Program.Run(0);
+		Input.mousePosition = new Vector3(240 + Mathf.Cos(20 * Mathf.Deg2Rad) * 75, 120 + Mathf.Sin(20 * Mathf.Deg2Rad) * 75);
+		Program.Run(main.gameLevel.aimchargetime + 0.2f);
+		Xunit.Assert.True(main.gameLevel.aimcharged);
+		for (int i = 0; i < 30 && Mathf.Abs(main.gameLevel.aimArrow.fAng - 20) > 0.01f; i++) Program.Run(0);
+		Input.SetButton(Input.mousePosition, false);
+		Program.Run(0);
+	}
+
 	public static DialogBox Dialog(Main main) { return main.gameLevel.Get<DialogBox>("dlg"); }
 
 	/// <summary>Waits until an enemy has walked in to x, and returns it.</summary>
