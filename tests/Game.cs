@@ -178,6 +178,22 @@ public static class Battle
 		Program.Run(0);
 	}
 
+	/// <summary>Empties the queue and shoots every enemy left; ends when the score screen's Done is up.</summary>
+	public static DialogBox WinLevel(Main main)
+	{
+		Baddie first = EnemyAt(main, 450);
+		main.gameLevel.baddieQueue.Clear();
+		for (int i = 0; i < 20 && main.baddieList.Count > 0; i++)
+		{
+			Baddie b = (Baddie)main.baddieList[0];
+			b.hitpoints = 1;
+			Hit(main, b);
+			Game.Wait(0.5f);
+		}
+		for (int i = 0; i < 600 && (Dialog(main) == null || Dialog(main).btnScoreDone == null); i++) Program.Run(0.1f);
+		return Dialog(main);
+	}
+
 	public static DialogBox Dialog(Main main) { return main.gameLevel.Get<DialogBox>("dlg"); }
 
 	/// <summary>Waits until an enemy has walked in to x, and returns it.</summary>
