@@ -85,16 +85,17 @@ public class LevelTests
 		int gold = level.gold;
 
 		dlg.btnFireBuy.Press();
-		int price = dlg.Get<int>("iUpgradePrice");
+		Assert.Equal(800, dlg.Get<int>("iUpgradePrice"));
 		dlg.btnUpgradeConfirmBuy.Press();
 		Assert.Equal(1, level.fireLevel);
 		Assert.Equal(1, PlayerPrefs.GetInt("1fireLevel"));
-		Assert.Equal(gold - price, level.gold);
+		Assert.Equal(gold - 800, level.gold);
 		Assert.Equal(level.gold, PlayerPrefs.GetInt("1gold"));
 
 		dlg.btnTowerBuy.Press();
 		dlg.btnUpgradeConfirmBuy.Press();
 		Assert.Equal(2, PlayerPrefs.GetInt("1TowerLevelMtn"));
+		Assert.Equal(gold - 800 - 250, level.gold);
 
 		dlg.btnVolleyBuy.Press();
 		Assert.True(dlg.btnUpgradeConfirmBuy.hidden);
@@ -110,7 +111,8 @@ public class LevelTests
 		dlg.btnSellAll.Press();
 		Assert.Equal(0, level.fireLevel);
 		Assert.Equal(0, level.volleyLevel);
-		Assert.True(level.gold > 0);
+		Assert.Equal(800 + 800 + 1800 + 2500 + 5500 + 8000, level.gold);
+		Assert.Equal(0, PlayerPrefs.GetInt("1volleyLevel"));
 
 		dlg.btnDoneUpgrade.Press();
 		Game.Wait(4f);
