@@ -178,6 +178,25 @@ public static class Battle
 		Program.Run(0);
 	}
 
+	/// <summary>Continue slot 1 on the map of the boss level's land, Go, skip the boss intro, and play
+	/// on behind the licence check until the boss is out; returns the boss.</summary>
+	public static Baddie StartBossLevel(Main main, int level)
+	{
+		MapFlow.Continue(main, 1);
+		MapFlow.Level(main, 9).Press();
+		Game.Wait(2f);
+		main.mapScreen.Get<UIButton>("btnScoreGo").Press();
+		Game.Wait(2f);
+		main.gameLevel.dlg.btnSkipBossIntro.Press();
+		Flow.PastLicenceCheck(main);
+		for (int i = 0; i < 600; i++)
+		{
+			foreach (Baddie b in main.baddieList) if (b.boss) return b;
+			Program.Run(0);
+		}
+		return null;
+	}
+
 	/// <summary>Empties the queue and shoots every enemy left; ends when the score screen's Done is up.</summary>
 	public static DialogBox WinLevel(Main main)
 	{

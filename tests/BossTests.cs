@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BossTests
+{
+	static Main Start(int highestLevel, bool crossedTen)
+	{
+		return Game.Start(("1highestLevel", highestLevel), ("1hintcharged", 1), ("1hintchamps", 1), ("1hintpandamania", 1),
+			("1bLevelOver10", crossedTen ? 1 : 0), ("1bLevelOver20", 1), ("1bLevelOver30", 1), ("1bLevelOver40", 1));
+	}
+
+	/// <summary>Taps (every second) until the condition holds; returns each dialogue line and page seen.</summary>
+	static List<string> TapUntil(Main main, System.Func<bool> done)
+	{
+		var seen = new List<string>();
+		for (int i = 0; i < 120 && !done(); i++)
+		{
+			if (main.gameLevel.dlg?.btnScoreDone != null) main.gameLevel.dlg.btnScoreDone.Press();
+			Game.Wait(0.5f);
+			string line = main.gameLevel.dlg?.bf?.text;
+			if (!string.IsNullOrEmpty(line) && !seen.Contains(line)) seen.Add(line);
+			if (!seen.Contains(main.smBackground.material.name)) seen.Add(main.smBackground.material.name);
+			if (i % 2 == 1 && !main.bFailedLicenseCheck) Game.Click(240, 160);
+		}
+		return seen;
+	}
+
+	[Fact]
+	public void BossLevelFromIntroThroughFightToVillageEndAndNewLand()
+	{
+		Main main = Start(9, false);
+		MapFlow.Continue(main, 1);
+		MapFlow.Level(main, 9).Press();
+		Game.Wait(2f);
+		main.mapScreen.Get<UIButton>("btnScoreGo").Press();
+		var intro = TapUntil(main, () => main.bFailedLicenseCheck);
+		Assert.True(main.gameLevel.bossLevel);
+		Assert.Contains("You dare to enter my land Panda?!!", intro);
+		Assert.Contains("We'll see about that!", intro);
+		Flow.PastLicenceCheck(main);
+
+		Baddie boss = null, other = null;
+		for (int i = 0; i < 1200 && other == null; i++)
+		{
+			Program.Run(0);
+			foreach (Baddie b in main.baddieList) if (b.boss) boss = b; else other = b;
+		}
+		int hp = boss.hitpoints;
+		Battle.Hit(main, boss);
+		Assert.True(boss.hitpoints < hp);
+		boss.hitpoints = 1;
+		Battle.Hit(main, boss);
+		Assert.True(boss.dead);
+		Game.Wait(1f);
+		Assert.True(other.dead);
+		Assert.True(main.gameLevel.levelEnd);
+
+		var end = TapUntil(main, () => main.mouseState == MouseState.mapScreen);
+		Assert.Null(main.gameLevel.dlg.btnNormalBuy);
+		Assert.Contains("Yay!! You have defeated our enemies and kept our valley safe!", end);
+		Assert.Contains("matStory4", end);
+		Assert.True(main.mapScreen.globalMap);
+		Assert.Equal(1, PlayerPrefs.GetInt("1bLevelOver10"));
+		Assert.Equal(10, PlayerPrefs.GetInt("1highestLevel"));
+	}
+
+	[Fact]
+	public void EveryBossCanBeHit()
+	{
+		foreach (int level in new[] { 10, 20, 30, 40, 50 })
+		{
+			Main main = Start(level - 1, true);
+			Baddie boss = Battle.StartBossLevel(main, level);
+			int hp = boss.hitpoints;
+			for (int shot = 0; shot < 8 && boss.hitpoints == hp; shot++) { Battle.Hit(main, boss); Game.Wait(0.5f); }
+			Assert.True(boss.hitpoints < hp, boss.baddieType + " was not hit");
+		}
+	}
+
+	[Fact]
+	public void LastBossEndsTheGameWithEndingPagesThenMenu()
+	{
+		Main main = Start(49, true);
+		Baddie boss = Battle.StartBossLevel(main, 50);
+		boss.hitpoints = 1;
+		Battle.Hit(main, boss);
+		var ending = TapUntil(main, () => main.mouseState == MouseState.menuScreen);
+		Assert.Contains("matStory8", ending);
+		Assert.Contains("matStory13", ending);
+		Assert.Equal(MouseState.menuScreen, main.mouseState);
+		Assert.Equal("matTitleScreen", main.smBackground.material.name);
+	}
+}
