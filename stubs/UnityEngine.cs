@@ -65,8 +65,6 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -368,7 +366,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public static Camera main;
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public float aspect = (float)Screen.width / Screen.height;
 
@@ -491,7 +488,6 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-		public override string ToString() { return "(" + x + ", " + y + ")"; }
 	}
 
 	public struct Vector3
@@ -508,7 +504,6 @@ namespace UnityEngine
 			Vector3 d = a - b;
 			return (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
 		}
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Quaternion
@@ -557,7 +552,6 @@ namespace UnityEngine
 		public static bool operator !=(Color l, Color r) { return !(l == r); }
 		public override bool Equals(object o) { return o is Color c && this == c; }
 		public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
-		public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
 	}
 
 	public struct Rect
@@ -691,8 +685,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		/// <summary>The folder resources are read from.</summary>
-		public static string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
