@@ -38,7 +38,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			GameObject source = original is Component c ? c.gameObject : (GameObject)original;
-			GameObject copy = source.Clone(null);
+			GameObject copy = source.Clone();
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
 			if (original is Component) return copy.GetComponent(original.GetType());
@@ -93,7 +93,8 @@ namespace UnityEngine
 			return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 		}
 
-		internal GameObject Clone(Transform parent)
+		/// <summary>A copy with copies of the components; the game clones objects without children.</summary>
+		internal GameObject Clone()
 		{
 			GameObject copy = new GameObject(true);
 			copy.name = name + "(Clone)";
@@ -103,15 +104,6 @@ namespace UnityEngine
 				cc.gameObject = copy;
 				copy.components.Add(cc);
 				if (cc is MonoBehaviour b) Host.behaviours.Add(b);
-			}
-			Transform t = copy.transform;
-			t.children.Clear();
-			t.SetParentRaw(null);
-			if (parent != null) t.parent = parent;
-			foreach (Transform child in transform.children.ToList())
-			{
-				GameObject cg = child.gameObject.Clone(t);
-				cg.transform.localPosition = child.localPosition;
 			}
 			return copy;
 		}
@@ -198,10 +190,8 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component { }
-
 	/// <summary>A script: Start, Update and OnGUI are called by the frame loop; coroutines and invokes run on it.</summary>
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
 		internal bool started;
 
@@ -232,9 +222,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-
-	public class Coroutine : YieldInstruction
+	public class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
@@ -262,13 +250,13 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed class WaitForFixedUpdate { }
 
 	/// <summary>The host's part of the engine: runs frames, and holds what a frame walks through.</summary>
 	public static class Host
@@ -312,7 +300,12 @@ namespace UnityEngine
 		static void Call(MonoBehaviour b, string method)
 		{
 			MethodInfo m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-			if (m == null) return;
+			if (m != null) Call(b, m);
+		}
+
+		/// <summary>Calls the method and lets its exception through as itself.</summary>
+		static void Call(MonoBehaviour b, MethodInfo m)
+		{
 			try { m.Invoke(b, null); }
 			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 		}
@@ -336,8 +329,7 @@ namespace UnityEngine
 				while (!quit && !i.cancelled && !i.owner.destroyed && Time.time >= i.next)
 				{
 					i.next += i.rate > 0 ? i.rate : float.PositiveInfinity;
-					try { i.method.Invoke(i.owner, null); }
-					catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+					Call(i.owner, i.method);
 				}
 			}
 			invokes.RemoveAll(i => i.cancelled || i.owner.destroyed);
@@ -363,7 +355,7 @@ namespace UnityEngine
 		public Material material;
 	}
 
-	public class Camera : Behaviour
+	public class Camera : Component
 	{
 		public static Camera main;
 		public float orthographicSize = 5;
@@ -433,7 +425,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Keeps clip, volume, pitch, loop and playing state; plays nothing.</summary>
-	public class AudioSource : Behaviour
+	public class AudioSource : Component
 	{
 		public AudioClip clip;
 		public float volume = 1;
@@ -448,7 +440,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A text on screen: each new text is written to standard output.</summary>
-	public class GUIText : Behaviour
+	public class GUIText : Component
 	{
 		string shown = "";
 		public Material material = new Material();
@@ -570,7 +562,6 @@ namespace UnityEngine
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static int Max(int a, int b) { return Math.Max(a, b); }
-		public static float Min(float a, float b) { return Math.Min(a, b); }
 		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }

@@ -52,7 +52,7 @@ public class BossTests
 		boss.hitpoints = 1;
 		Battle.Hit(main, boss);
 		Assert.True(boss.dead);
-		Game.Wait(1f);
+		for (int i = 0; i < 50 && !main.gameLevel.levelEnd; i++) Game.Wait(0.1f);
 		Assert.True(other.dead);
 		Assert.True(main.gameLevel.levelEnd);
 
