@@ -1741,6 +1741,8 @@ public class Baddie
 				soBaddie.MoveXYInt(soBaddie.trnMain.position.x, GetGroundHeight((int)soBaddie.trnMain.position.x, soBaddie)-5);
 				yield return new WaitForSeconds(.015f);
 			}
+			if (soBaddie == null)
+				yield break;
 
 			// While underground the boss is parked off screen.
 			soBaddie.MoveXYInt(-300, -300);

@@ -79,6 +79,31 @@ public class BossTests
 	}
 
 	[Fact]
+	public void RockyKilledInTheLastStepOfItsSinkingIsGoneAndTheLevelEnds()
+	{
+		Main main = Start(39, true);
+		Baddie rocky = Battle.StartBossLevel(main, 40);
+		// Rocky sinks from its done state, its sprite 4 px shorter a step; 4 px high is the last step.
+		bool sinking = false;
+		for (int i = 0; i < 3000 && !(sinking && rocky.soBaddie.texHeight == 4); i++)
+		{
+			bool done = rocky.bossState == BossState.done;
+			Program.Run(0);
+			sinking |= done && rocky.bossState == BossState.emergingGround;
+		}
+		Assert.Equal((true, 4), (sinking, rocky.soBaddie.texHeight));
+		// The level's cleanup destroys the dead on a 30-frame beat that the stand-in's fixed frames never
+		// bring into this step, so the dead Rocky is handed to that cleanup here.
+		rocky.TakeDamage(rocky.hitpoints);
+		rocky.bRemove = true;
+		typeof(Main).GetMethod("LevelCleanup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(main, null);
+		Game.Wait(1.5f);
+		Assert.Null(rocky.soBaddie);
+		Assert.Empty(main.baddieList);
+		Assert.True(main.gameLevel.levelEnd);
+	}
+
+	[Fact]
 	public void LastBossEndsTheGameWithEndingPagesThenMenu()
 	{
 		Main main = Start(49, true);
