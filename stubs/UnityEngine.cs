@@ -565,7 +565,6 @@ namespace UnityEngine
 		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 	}
