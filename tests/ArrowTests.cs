@@ -55,6 +55,9 @@ public class ArrowTests
 
 		main.gameLevel.arrowBar.btnArrows[1].Press();
 		Game.Wait(1f);
+		// The rain knocked both back; they are put back so the splash reach does not hang on its hits.
+		enemy.soBaddie.MoveXInt(318);
+		other.soBaddie.MoveXInt(360);
 		Battle.ShootCharged(main);
 		Game.Wait(1f);
 		Assert.True(other.onFire > 0);

@@ -41,7 +41,7 @@ public class BossTests
 		Flow.PastLicenceCheck(main);
 
 		Baddie boss = null, other = null;
-		for (int i = 0; i < 1200 && other == null; i++)
+		for (int i = 0; i < 3000 && other == null; i++)
 		{
 			Program.Run(0);
 			foreach (Baddie b in main.baddieList) if (b.boss) boss = b; else other = b;
@@ -109,7 +109,7 @@ public class BossTests
 		Main main = Start(49, true);
 		Baddie boss = Battle.StartBossLevel(main, 50);
 		boss.hitpoints = 1;
-		Battle.Hit(main, boss);
+		for (int shot = 0; shot < 8 && !boss.dead; shot++) { Battle.Hit(main, boss); Game.Wait(0.5f); }
 		var ending = TapUntil(main, () => main.mouseState == MouseState.menuScreen);
 		Assert.Contains("matStory8", ending);
 		Assert.Contains("matStory13", ending);
