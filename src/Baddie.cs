@@ -1332,7 +1332,7 @@ public class Baddie
 			}
 			else
 			{
-				if (soBaddie.trnMain.position.y - 3 > groundYPos)
+				if (soBaddie != null && soBaddie.trnMain.position.y - 3 > groundYPos)
 				{
 					if (soBaddie != null)
 						soBaddie.MoveYInt(soBaddie.trnMain.position.y - y);
@@ -1782,6 +1782,11 @@ public class Baddie
 		{
 			if (soRock == null)
 				yield break;
+			if (soBaddie == null)
+			{
+				soRock.DestroySprite();
+				yield break;
+			}
 
 			soRock.MoveXY(soRock.trnMain.position.x - 5, GetGroundHeight((int)soBaddie.trnMain.position.x - 5, soBaddie)-80);
 			soRock.Rotate(rot);

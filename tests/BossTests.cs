@@ -4,7 +4,7 @@ using Xunit;
 
 public class BossTests
 {
-	static Main Start(int highestLevel, bool crossedTen)
+	internal static Main Start(int highestLevel, bool crossedTen)
 	{
 		return Game.Start(("1highestLevel", highestLevel), ("1hintcharged", 1), ("1hintchamps", 1), ("1hintpandamania", 1),
 			("1bLevelOver10", crossedTen ? 1 : 0), ("1bLevelOver20", 1), ("1bLevelOver30", 1), ("1bLevelOver40", 1));
@@ -96,7 +96,7 @@ public class BossTests
 		// bring into this step, so the dead Rocky is handed to that cleanup here.
 		rocky.TakeDamage(rocky.hitpoints);
 		rocky.bRemove = true;
-		typeof(Main).GetMethod("LevelCleanup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(main, null);
+		main.Call("LevelCleanup");
 		Game.Wait(1.5f);
 		Assert.Null(rocky.soBaddie);
 		Assert.Empty(main.baddieList);

@@ -9,6 +9,12 @@ public class EndTests
 	static GameOverScreen Die(Main main)
 	{
 		main.gameLevel.towerHitPoints = 1;
+		return GameOver(main);
+	}
+
+	/// <summary>Runs on until the game over screen is up; notes the death message on the way.</summary>
+	static GameOverScreen GameOver(Main main)
+	{
 		for (int i = 0; i < 120 && main.mouseState != MouseState.gameOverScreen; i++)
 		{
 			Game.Wait(0.5f);
@@ -45,5 +51,38 @@ public class EndTests
 		main = Battle.StartLevel(4, 4);
 		Die(main).Get<UIButton>("btnNo").Press();
 		Assert.Equal(MouseState.menuScreen, main.mouseState);
+	}
+
+	/// <summary>Brings the tower down with the enemy's hit. The tower falls 2 px a frame; 10 frames before the
+	/// death sequence marks every enemy, the enemy sets off; then the marked go to the level's cleanup.</summary>
+	static void TowerFallsWhile(Main main, Baddie enemy, System.Action setOff)
+	{
+		main.gameLevel.towerHitPoints = 1;
+		main.gameLevel.TowerDamage(enemy.baddieType);
+		for (int i = 0; i < 600 && main.gameLevel.soTower.texHeight > 20; i++) Program.Run(0);
+		setOff();
+		for (int i = 0; i < 600 && !enemy.bRemove; i++) Program.Run(0);
+		// The cleanup's own 30-frame beat need not fall within a hop or a roll, so it is called here.
+		main.Call("LevelCleanup");
+		Assert.Null(enemy.soBaddie);
+		GameOver(main);
+	}
+
+	[Fact]
+	public void GameOverWhileAPebblesHopsDownReachesTheGameOverScreen()
+	{
+		Main main = Battle.StartLevel(31, 31);
+		Baddie pebbles = Battle.EnemyAt(main, 450);
+		Assert.Equal(BaddieType.rvPebbles, pebbles.baddieType);
+		TowerFallsWhile(main, pebbles, () => main.StartCoroutine((System.Collections.IEnumerator)pebbles.Call("HopCR", pebbles.Get<float>("groundYPos"))));
+	}
+
+	[Fact]
+	public void GameOverWhileRockysBoulderRollsReachesTheGameOverScreen()
+	{
+		Main main = BossTests.Start(39, true);
+		Baddie rocky = Battle.StartBossLevel(main, 40);
+		TowerFallsWhile(main, rocky, rocky.AttackRvRocky);
+		Assert.DoesNotContain(main.smBaddies.sprites, s => s.client.name == "so_trn_Boulder");
 	}
 }

@@ -43,6 +43,12 @@ public static class GameExtensions
 		return (T)f.GetValue(owner);
 	}
 
+	/// <summary>Calls a method of the game's own objects, private ones included.</summary>
+	public static object Call(this object owner, string method, params object[] args)
+	{
+		return owner.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(owner, args);
+	}
+
 	/// <summary>Taps the middle of a button, as a player would.</summary>
 	public static void Press(this UIButton button)
 	{
