@@ -27,9 +27,10 @@ public class ArrowOverlay {
 
     public void CreateOverlay(ArrowType arrowType, Vector3 pos, SpriteObject soBaddie) {
 
-        // Overlays can be reused, so the frame count is reset on each creation. The animation
-        // speed is not reset, so a frost overlay leaves it at 5.
+        // Overlays can be reused, so the frame count and animation speed are reset on each
+        // creation.
         frames = 3;
+        animateFPS = 10;
         this.arrowType = arrowType;
 
         so = new SpriteObject();

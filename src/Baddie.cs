@@ -1788,7 +1788,7 @@ public class Baddie
 				yield break;
 			}
 
-			soRock.MoveXY(soRock.trnMain.position.x - 5, GetGroundHeight((int)soBaddie.trnMain.position.x - 5, soBaddie)-80);
+			soRock.MoveXY(soRock.trnMain.position.x - 5, GetGroundHeight((int)soRock.trnMain.position.x - 5, soBaddie)-80);
 			soRock.Rotate(rot);
 			rot += 20;
 			yield return new WaitForSeconds(.015f);
@@ -1922,7 +1922,10 @@ public class Baddie
 			if (spike == null)
 				yield break;
 			if (spike.soBaddie == null)
+			{
+				bSpikeOut = false;
 				yield break;
+			}
 
 			spike.soBaddie.ChangeUVMap(64, i*4, 576, 207);
 			spike.soBaddie.MoveXYInt(x, GetGroundHeight(x, spike.soBaddie) -15 );
@@ -1935,7 +1938,10 @@ public class Baddie
 			if (spike == null)
 				yield break;
 			if (spike.soBaddie == null)
+			{
+				bSpikeOut = false;
 				yield break;
+			}
 
 			spike.soBaddie.ChangeUVMap(64, i*4, 576, 207);
 			spike.soBaddie.MoveXYInt(x, GetGroundHeight(x, spike.soBaddie)-15 );

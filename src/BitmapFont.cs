@@ -351,10 +351,11 @@ public class BitmapFont
                     j++;
 
                 }
-                // A zero bound turns wrapping off. When the word overflows, the last two
-                // characters collected are dropped from the line and i is not advanced, so the
-                // next line starts at the same character.
-                if (boundWidth > 0 && sxTemp - screenX > boundWidth)
+                // A zero bound turns wrapping off. When the word overflows after an earlier word
+                // on the line, the last two characters collected are dropped from the line and i
+                // is not advanced, so the next line starts at the same character. A word alone on
+                // its line is kept whole.
+                if (boundWidth > 0 && sxTemp - screenX > boundWidth && sLine.Contains(' '))
                 {
                     if (sLine.Length >= 2)
                     {

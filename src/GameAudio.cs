@@ -120,9 +120,8 @@ public class GameAudio
 		source.volume = volume;
 		source.pitch = pitch;
 		source.Play();
-		// Destroyed after the clip length measured at normal pitch; with pitch below 1 the sound
-		// is cut off before it ends.
-		Object.Destroy(go, source.clip.length);
+		// Destroyed once the clip has played at this pitch.
+		Object.Destroy(go, source.clip.length / pitch);
 		return source;
 	}
 	

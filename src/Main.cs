@@ -851,8 +851,8 @@ public class Main : MonoBehaviour
                     mapScreen.Destroy();
                     mapScreen = null;
                     // A missing rating (-1) means this slot has never finished that level.
-                    int s = PlayerPrefs.GetInt("" + slot + gameLevel.level + "rating", -1);
-                    if (s == -1)
+                    int s = PlayerPrefs.GetInt("" + slot + loadlevel + "rating", -1);
+                    if (s != -1)
                     {
                         logFlurryEvnt("LevelReplay", "" + gameLevel.level); 
                     }

@@ -79,12 +79,11 @@ public class StoryScreen {
 	}    //  public void OnMouseDown
 
 	/// <summary>
-	/// clr is a single field shared by every fade. Fades running at the same time, as in
-	/// Fadebuttons, both write it, and each one sets the colour it last wrote.
+	/// Each fade keeps its own colour, so fades can run at the same time, as in Fadebuttons.
 	/// </summary>
 	public IEnumerator FadeInCR (SpriteObject so) {
 		
-		clr = so.sprMain.color;
+		Color clr = so.sprMain.color;
 		// Alpha starts at 0 whatever the sprite had. The loop adds 1/fadeSteps each time, and the
 		// final set to 1 covers rounding.
 		clr.a = 0;

@@ -152,10 +152,10 @@ public class UIButton
             {
                 UnScaleButton(soNormal);
             }
+            // A release that misses always clears the press; a selection stays.
+            clickState = ClickState.none;
         }
         
-        // A release that misses always clears the press.
-        clickState = ClickState.none;
  		return false;
 	}
 

@@ -104,6 +104,27 @@ public class BossTests
 	}
 
 	[Fact]
+	public void RockysBoulderRollsAlongTheGroundUnderIt()
+	{
+		Main main = Start(39, true);
+		Baddie rocky = Battle.StartBossLevel(main, 40);
+		// The placeholder background gives a flat path; the ground here rises 1 px every 10 px instead.
+		for (int x = 0; x < main.terrainHeights.Length; x++) main.terrainHeights[x] += x / 10;
+		var before = main.smBaddies.sprites.FindAll(s => s.client.name == "so_trn_Boulder");
+		rocky.AttackRvRocky();
+		Program.Run(0);
+		Sprite rock = main.smBaddies.sprites.Find(s => s.client.name == "so_trn_Boulder" && !before.Contains(s));
+		var heightsAboveGround = new HashSet<float>();
+		while (main.smBaddies.sprites.Contains(rock))
+		{
+			Vector3 p = rock.client.transform.position;
+			heightsAboveGround.Add(p.y - main.terrainHeights[(int)p.x]);
+			Program.Run(0);
+		}
+		Assert.Single(heightsAboveGround);
+	}
+
+	[Fact]
 	public void LastBossEndsTheGameWithEndingPagesThenMenu()
 	{
 		Main main = Start(49, true);

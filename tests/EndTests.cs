@@ -53,6 +53,23 @@ public class EndTests
 		Assert.Equal(MouseState.menuScreen, main.mouseState);
 	}
 
+	[Fact]
+	public void AWordWiderThanTheDialogStandsWholeOnItsOwnLine()
+	{
+		Main main = Game.Start();
+		// The dialog's font (DialogBox.CreateFonts) without its centring pass, which would loop within one frame.
+		BitmapFont bf = new BitmapFont();
+		bf.Init(main);
+		bf.CreateAlphaFont(1, 18*10, 18, 14);
+		bf.SetBounds(214, 54);
+		bf.typeSpeed = 0.02f;
+		bf.textJustify = TextJustify.center;
+		bf.DisplayString("a word abcdefghijklmnopqrstuvwxyz ends", 10, 10, Color.white, true);
+		Game.Wait(3f);
+		Assert.False(bf.rendering);
+		Assert.Equal(1 + 4 + 26 + 4, bf.letters.Count);
+	}
+
 	/// <summary>Brings the tower down with the enemy's hit. The tower falls 2 px a frame; 10 frames before the
 	/// death sequence marks every enemy, the enemy sets off; then the marked go to the level's cleanup.</summary>
 	static void TowerFallsWhile(Main main, Baddie enemy, System.Action setOff)
