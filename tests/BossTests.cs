@@ -107,13 +107,18 @@ public class BossTests
 	public void RockysBoulderRollsAlongTheGroundUnderIt()
 	{
 		Main main = Start(39, true);
-		Baddie rocky = Battle.StartBossLevel(main, 40);
+		Battle.StartBossLevel(main, 40);
 		// The placeholder background gives a flat path; the ground here rises 1 px every 10 px instead.
 		for (int x = 0; x < main.terrainHeights.Length; x++) main.terrainHeights[x] += x / 10;
+		// Rocky rolls its boulder once it is fully out of the ground; one that rolled before the slope is not watched.
 		var before = main.smBaddies.sprites.FindAll(s => s.client.name == "so_trn_Boulder");
-		rocky.AttackRvRocky();
-		Program.Run(0);
-		Sprite rock = main.smBaddies.sprites.Find(s => s.client.name == "so_trn_Boulder" && !before.Contains(s));
+		Sprite rock = null;
+		for (int i = 0; i < 3000 && rock == null; i++)
+		{
+			Program.Run(0);
+			rock = main.smBaddies.sprites.Find(s => s.client.name == "so_trn_Boulder" && !before.Contains(s));
+		}
+		Assert.NotNull(rock);
 		var heightsAboveGround = new HashSet<float>();
 		while (main.smBaddies.sprites.Contains(rock))
 		{
