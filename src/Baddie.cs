@@ -2135,7 +2135,7 @@ public class Baddie
 		{			
 			// Burn time drops 0.5 s per tick, which matches the 2-per-second DOT rate.
 			onFire = onFire - 0.5f;
-			hitdmg = main.gameLevel.GetDPSDPSDamagePerInterval(ArrowType.fire, main.gameLevel.fireLevel);
+			hitdmg = main.gameLevel.GetDPSDamagePerInterval(ArrowType.fire, main.gameLevel.fireLevel);
 
 			//	fire arrows are 2x more effective on ice
 			if (main.gameLevel.gameLand == GameLand.ice)
@@ -2152,7 +2152,7 @@ public class Baddie
 		if  (this.isFrozen > 0)
 		{
 			isFrozen = isFrozen - 0.5f;
-			hitdmg = main.gameLevel.GetDPSDPSDamagePerInterval(ArrowType.frost, main.gameLevel.frostLevel);
+			hitdmg = main.gameLevel.GetDPSDamagePerInterval(ArrowType.frost, main.gameLevel.frostLevel);
 			
 			//	ice arrows are less effective in the ice level
 			if (main.gameLevel.gameLand == GameLand.ice)
@@ -2161,7 +2161,7 @@ public class Baddie
 			TakeDamage(hitdmg);
 			
 			// The number only shows if the level's base frost damage is above zero.
-			if (main.gameLevel.GetDPSDPSDamagePerInterval(ArrowType.frost, main.gameLevel.frostLevel) > 0)
+			if (main.gameLevel.GetDPSDamagePerInterval(ArrowType.frost, main.gameLevel.frostLevel) > 0)
 				ShowDotDamage(hitdmg);
 			
 			// A boss returns to normal colour once the freeze runs out.

@@ -528,7 +528,7 @@ public class GameLevel
         return 1f;
     }
     
-     public int GetDPSDPSDamagePerInterval(ArrowType at, int level) {
+     public int GetDPSDamagePerInterval(ArrowType at, int level) {
         switch(at){
             case ArrowType.fire:
                 switch(level){
