@@ -1675,13 +1675,13 @@ public class Baddie
 		int rnd = Random.Range(1, 50);
 		if (rnd == 1)
 		{
-			if (bossState == BossState.inGround || (int)bossState == 0)
+			if (bossState == BossState.inGround || bossState == BossState.done)
 			{
 				if (isFrozen == 0)
 					main.StartCoroutine(rvRockyInOutGroundCR());
 			}
 		}
-		if (bossState == BossState.rolling || (int)bossState == 0)
+		if (bossState == BossState.rolling || bossState == BossState.done)
 		{
 			if (isFrozen == 0)
 			{
@@ -1727,7 +1727,7 @@ public class Baddie
 			attacking = true;
 		}
 
-		if ((int)bossState == 0)
+		if (bossState == BossState.done)
 		{
 			main.gameAudio.PlaySound(SoundFX.rvRockyEmerge);
 			bossState = BossState.emergingGround;

@@ -246,7 +246,7 @@ public class GameFeedback
 		}
 		
 		// Center sprite above arrow
-		if((int)ft<11)
+		if(ft < FeedbackType.hit30)
 		{
 			if(ft == FeedbackType.shotdown)
 				so.MoveXYInt(xy.x, xy.y-15, true);
@@ -270,7 +270,7 @@ public class GameFeedback
 		// Only goldbonuses and misc
 		if(main.playMode == PlayMode.HD)
 		{
-			if((int)ft >= 11 || ft==FeedbackType.pandaMonium || ft==FeedbackType.pandaMonium5x)
+			if(ft >= FeedbackType.hit30 || ft==FeedbackType.pandaMonium || ft==FeedbackType.pandaMonium5x)
 			{	
 				// In HD mode these sprites are moved by a further 240,160.
 				so.MoveXYInt(so.trnMain.position.x + 240, so.trnMain.position.y + 160, true);
@@ -287,8 +287,8 @@ public class GameFeedback
 	// Animate and fade feedback
 	public IEnumerator AnimateFeedbackCR(SpriteObject so, FeedbackType ft, BitmapFont txtBonus1, BitmapFont txtBonus2)
 	{
-		// Only enum values above 2 pulse before fading; the first three just fade.
-		if((int)ft > 2)
+		// Types after excellent pulse before fading; the first three just fade.
+		if(ft > FeedbackType.excellent)
 			yield return main.StartCoroutine(PulsateCR(so, 4, 2, false, false));
             
             Color clr = so.sprMain.color;
@@ -311,7 +311,7 @@ public class GameFeedback
         so.DestroySprite();
 
         // Next goldbonus
-		if((int)ft >= 11)
+		if(ft >= FeedbackType.hit30)
 		{	
 			main.gameLevel.goldbonusonscreen = false;
 			if(main.gameLevel.goldbonuses.Count>0)

@@ -144,8 +144,8 @@ public class ShootArrow {
 
 		// Degrees to radians. Adding 90 makes an angle of 0 point straight up, with x from sin and
 		// y from cos.
-		xScale = Mathf.Sin((aimAngle+90)*0.0174532925f);
-		yScale = Mathf.Cos((aimAngle+90)*0.0174532925f);
+		xScale = Mathf.Sin((aimAngle+90)*Mathf.Deg2Rad);
+		yScale = Mathf.Cos((aimAngle+90)*Mathf.Deg2Rad);
 		
 		vX = (aimPower*xScale);
 		vY = (aimPower*yScale);
