@@ -132,7 +132,7 @@ public class ArrowShot
                     arrowDmg = main.gameLevel.GetArrowDamage(ArrowType.normal, main.gameLevel.normalLevel);
                     // Volley arrows use normal damage times 0.8, doubled during pandaMonium: 10
                     // becomes 8, or 16.
-                    arrowDmg = (int)((float)arrowDmg * 0.8f);
+                    arrowDmg = (int)(arrowDmg * 0.8f);
                     if (main.pandaMonium)
                     {
                         arrowDmg = arrowDmg * 2;

@@ -506,9 +506,9 @@ public class Baddie
 			rScale = new Vector2( 1 / soBaddie.trnMain.localScale.x, 1 / soBaddie.trnMain.localScale.y);
 			
 			// uv coords where we collided..
-			uvCollisionX = (float)0.0;
-			uvCollisionY = (float)0.0;
-			uvCollisionYMin = (float)0.0;
+			uvCollisionX = 0f;
+			uvCollisionY = 0f;
+			uvCollisionYMin = 0f;
 
 			//	get uvCollision from where we hit the sprite
 			if (xy.x < soBaddie.trnMain.position.x)
@@ -1757,7 +1757,7 @@ public class Baddie
 				yield break;
 			Color clr = soDirt.sprMain.color;
 			// Alpha goes from 1.0 down to 0.1 in ten steps, then the sprite is destroyed.
-			clr.a = (100f - ((float)i * 10f)) / 100f;
+			clr.a = (100f - (i * 10f)) / 100f;
 			soDirt.sprMain.SetColor(clr);
 			yield return new WaitForSeconds(.01f);
 		}
@@ -1971,8 +1971,8 @@ public class Baddie
 			if (soBossHPOverlay == null)
 				yield break;
 
-			clr.a = (100f - ((float)i * 10f)) / 100f;
-			clr2.a = (100f - ((float)i * 10f)) / 100f;
+			clr.a = (100f - (i * 10f)) / 100f;
+			clr2.a = (100f - (i * 10f)) / 100f;
 			soBaddie.sprMain.SetColor(clr);
 			soBossHPBack.sprMain.SetColor(clr2);
 			soBossHPOverlay.sprMain.SetColor(clr2);
@@ -1996,8 +1996,8 @@ public class Baddie
 			if (soBossHPOverlay == null)
 				yield break;
 
-			clr.a = (0 + ((float)i * 10f)) / 100f;
-			clr2.a = (0 + ((float)i * 10f)) / 100f;
+			clr.a = (0 + (i * 10f)) / 100f;
+			clr2.a = (0 + (i * 10f)) / 100f;
 			soBaddie.sprMain.SetColor(clr);
 			soBossHPBack.sprMain.SetColor(clr2);
 			soBossHPOverlay.sprMain.SetColor(clr2);

@@ -489,7 +489,7 @@ public class BitmapFont
 
             sx = screenX;
 
-            if ((int)textJustify == (int)TextJustify.left || textJustify == TextJustify.center)
+            if (textJustify == TextJustify.left || textJustify == TextJustify.center)
             {
                 for (y = 0; y < sLine.Length; y++)
                 {

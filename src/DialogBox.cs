@@ -441,19 +441,19 @@ public class DialogBox
 		
 		// Accuracy and health get the full level modifier; every term below is also halved after
 		// scaling.
-		accuracyScore	= (int)((float)accuracyScore * levelModifier);
-		healthScore 	= (int)((float)healthScore * levelModifier);
-		highesthitScore	= (int)((float)highesthitScore * levelModifier)/2;
-		hitscore 		= (int)((float)hitscore * levelModifier)/2;
-		missedscore 	= (int)((float)missedscore * levelModifier)/2;
-		goldScore 		= (int)((float)goldScore * levelModifier)/2;
-		pandamaniascore = (int)((float)pandamaniascore * levelModifier)/2;
-		bullseyeScore 	= (int)((float)bullseyeScore * levelModifier)/2;
-		airtimeScore 	= (int)((float)airtimeScore * levelModifier)/2;
-		runningScore 	= (int)((float)runningScore * levelModifier)/2;
-		shotdownScore 	= (int)((float)shotdownScore * levelModifier)/2;
-		shieldhitScore 	= (int)((float)shieldhitScore * levelModifier)/2;
-		towerdamageScore= (int)((float)towerdamageScore * levelModifier)/2;
+		accuracyScore	= (int)(accuracyScore * levelModifier);
+		healthScore 	= (int)(healthScore * levelModifier);
+		highesthitScore	= (int)(highesthitScore * levelModifier)/2;
+		hitscore 		= (int)(hitscore * levelModifier)/2;
+		missedscore 	= (int)(missedscore * levelModifier)/2;
+		goldScore 		= (int)(goldScore * levelModifier)/2;
+		pandamaniascore = (int)(pandamaniascore * levelModifier)/2;
+		bullseyeScore 	= (int)(bullseyeScore * levelModifier)/2;
+		airtimeScore 	= (int)(airtimeScore * levelModifier)/2;
+		runningScore 	= (int)(runningScore * levelModifier)/2;
+		shotdownScore 	= (int)(shotdownScore * levelModifier)/2;
+		shieldhitScore 	= (int)(shieldhitScore * levelModifier)/2;
+		towerdamageScore= (int)(towerdamageScore * levelModifier)/2;
 		
 		// Missed, shield-hit and tower-damage scores are computed but are not part of this sum.
 		score = highesthitScore + hitscore + accuracyScore + goldScore + pandamaniascore +

@@ -1158,7 +1158,7 @@ public class GameLevel
         // The bound is re-evaluated on every pass, so total must not change while the loop runs.
         // Rounding up means several mixes queue more than total. Example: total 33 with three 0.33
         // shares gives 11 + 11 + 11 = 33, while 0.7 and 0.3 give 24 + 10 = 34.
-        for(int i = 0; i < Mathf.CeilToInt(((float)total * percent)); i++)
+        for(int i = 0; i < Mathf.CeilToInt(total * percent); i++)
         {
             baddieQueue.Add(btType);
         }
@@ -1185,11 +1185,11 @@ public class GameLevel
         totalbaddies = total;
         
         if(level == 18){
-            total = (int)((float)total * 0.7f);
+            total = (int)(total * 0.7f);
         }
         
         if(level == 19){
-            total = (int)((float)total * 0.8f);
+            total = (int)(total * 0.8f);
         }
         
         switch(gameLand)
@@ -1361,7 +1361,7 @@ public class GameLevel
         // Random.Range with int arguments excludes the upper bound, so this is a coin flip between
         // 1 and 2. The first enemy is never skipped. After four skips in a row (spawnskip reaches
         // 4) the next tick always spawns.
-        if(((int)UnityEngine.Random.Range(1, 3) == 1) && !bFirstBaddie && (spawnskip <= 3)){
+        if((UnityEngine.Random.Range(1, 3) == 1) && !bFirstBaddie && (spawnskip <= 3)){
             spawnskip++;
             return;
         }
@@ -1872,16 +1872,16 @@ public class GameLevel
         // hitpoints here, so on difficulty 2 hitpoints is left to Baddie. Example: an easy
         // mtnKnightBig has 30*0.5 = 15 hit points and a speed of int(20*0.8) = 16.
         if(main.difficulty == 1){
-            baddie.maxhitpoints = (int)((float)baddie.maxhitpoints * 0.5f);
+            baddie.maxhitpoints = (int)(baddie.maxhitpoints * 0.5f);
             baddie.hitpoints = baddie.maxhitpoints;
-            baddie.walkSpeed = (int)((float)baddie.walkSpeed * 0.8f);
+            baddie.walkSpeed = (int)(baddie.walkSpeed * 0.8f);
         }
         if(main.difficulty == 3){
             // Hard mode truncates the values. Example: rvPebbles has int(35*1.35) = 47 hit points
             // and a speed of int(30*1.3) = 39.
-            baddie.maxhitpoints = (int)((float)baddie.maxhitpoints * 1.35f);
+            baddie.maxhitpoints = (int)(baddie.maxhitpoints * 1.35f);
             baddie.hitpoints = baddie.maxhitpoints;
-            baddie.walkSpeed = (int)((float)baddie.walkSpeed * 1.3f);
+            baddie.walkSpeed = (int)(baddie.walkSpeed * 1.3f);
         }
         return baddie;
 	}
@@ -2441,10 +2441,10 @@ public class GameLevel
         if(main.difficulty == 1){
             // Damage is truncated after scaling, so on easy a hit of 3 becomes 2 and a hit of 5
             // becomes 4.
-            hpdamage = (int)((float)hpdamage*0.8f);
+            hpdamage = (int)(hpdamage*0.8f);
         }
         if(main.difficulty == 3){
-            hpdamage = (int)((float)hpdamage*1.3f);
+            hpdamage = (int)(hpdamage*1.3f);
         }
         
         // Types with no case keep whatever hpdamage the previous hit set.
@@ -2694,7 +2694,7 @@ public class GameLevel
         if(main.playMode == PlayMode.HD)
         {
             // HD doubles the number of volley arrows.
-            iPandamaniaArrows = (int)((float)iPandamaniaArrows * 2f);
+            iPandamaniaArrows = (int)(iPandamaniaArrows * 2f);
         }
         //make pandamania button
         if(btnPandamania == null)
