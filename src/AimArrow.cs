@@ -5,11 +5,11 @@ using System.Collections.Generic;
 
 // Point and click
 
+/// <summary>
+/// Sprites, input and the power and angle of a drag-to-aim shot fired from the tower character.
+/// </summary>
 public class AimArrow
 {
-    /// <summary>
-    /// Sprites, input and the power and angle of a drag-to-aim shot fired from the tower character.
-    /// </summary>
     Main main;
     public Vector3 xyDown;
     public float fPow;//65,130
